@@ -9,9 +9,9 @@ using Microsoft.VisualBasic.CompilerServices;
 using Microsoft.VisualBasic;
 namespace MT0302
 {
-    public partial class frmMT0301 {
+    public partial class frmMT0302 {
 
-        private void mrsSITZM_Validated(object sender, EventArgs e)
+        private void mrsHACYM_Validated(object sender, EventArgs e)
         {
             // A negative ActiveMRowIndex means no row is active, so nothing is validated; focus
             // goes back to the grid when the check fails.
