@@ -154,10 +154,13 @@ namespace MT0302
             if (blnMT0301) txtTenpo.Focus(); else cboKUBUN.Focus();
         }
 
-        /// <summary>Enables the keys that have behaviour: F6-F8 in MT0302 before a slip is opened, F12 once it is (header locked).</summary>
+        /// <summary>
+        /// Enables the keys that have behaviour: F6-F8 in MT0302 before a slip is opened, F12 once it
+        /// is. A slip is open when its amount boxes are (they open with the slip and close with the mode).
+        /// </summary>
         private void sub処理区分Fkey設定(modMT0302.処理Mode enmMode)
         {
-            bool bln伝票 = !txtTenpo.Enabled;
+            bool bln伝票 = txtUnsou.Enabled;
             mblnFkeyUse[3] = true;
             mblnFkeyUse[6] = mblnFkeyUse[7] = mblnFkeyUse[8] = modMT0302.gstrPGMID != "MT0301" && !bln伝票;
             mblnFkeyUse[12] = bln伝票;
@@ -170,8 +173,12 @@ namespace MT0302
         private void subNM_Validated(object sender, EventArgs e)
         {
             string strNM = "";
+            bool blnCancel = mblnChk_Cancel;
             DataTable dtb = sender == txtTenpo ? modMT0302MF_Get.gdtbTENPO : sender == txtTanto ? modMT0302MF_Get.gdtbTANTO : modMT0302MF_Get.gdtbTYOUAI;
             fncGetNM(sender == txtTyouai, sender, ref strNM, dtb);
+            // the cursor goes back once the move that validated the box has ended
+            if (mblnERR_On && !blnCancel)
+                BeginInvoke((Action)(() => ((Control)sender).Focus()));
         }
 
         /// <summary>Checks the header keys; the first one at fault is named and gets the cursor.</summary>

@@ -22,13 +22,14 @@ namespace MT0302
 
         /// <summary>
         /// Checks an item code: digits only, and a JAN-8 or JAN-13 code must carry its check digit.
-        /// Returns the number of digits, or -1 (with a message unless cancelling).
+        /// Returns the number of digits, or -1 (with a message unless cancelling; none for a blank code).
         /// </summary>
         public static int fncCheckJAN_Tool(string strJAN, bool blnCancel)
         {
             string strMsg = "";
             strJAN = (strJAN ?? "").Trim();
-            if (strJAN == "" || strJAN.Length > 18 || !long.TryParse(strJAN, out long lngWork) || lngWork < 0)
+            if (strJAN == "") return -1;
+            if (strJAN.Length > 18 || !long.TryParse(strJAN, out long lngWork) || lngWork < 0)
                 strMsg = "コードは数字で入力して下さい。";
             else if (strJAN.Length == 8 || strJAN.Length == 13)
             {

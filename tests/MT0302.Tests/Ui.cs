@@ -17,8 +17,11 @@ namespace MT0302.Tests
     {
         const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
+        static frmMT0302 last;
+
         public static frmMT0302 Start(string pgm = "MT0302")
         {
+            if (last != null && !last.IsDisposed) Boxes(() => last.Close());
             modMT0302.subInit(new[] { pgm });
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "db", "sample.sql"))) dir = Path.GetDirectoryName(dir);
@@ -27,7 +30,7 @@ namespace MT0302.Tests
             frm.Show();
             frm.Activate();
             Application.DoEvents();
-            return frm;
+            return last = frm;
         }
 
         public static void Key(Control ctl, Keys key)
