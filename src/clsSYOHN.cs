@@ -54,12 +54,13 @@ namespace clsSYOHN
             return true;
         }
 
-        /// <summary>Registers mudtSYOHN[0] in the item master (簡易登録).</summary>
+        /// <summary>Registers mudtSYOHN[0] in the item master (簡易登録); a deleted item of the code comes back with it.</summary>
         public bool fnc商品_ins()
         {
             Data d = mudtSYOHN[0];
             return 1 == mobjDB.pfcExecute("INSERT INTO syohn (kaisya, tenpo, cd, nm, bumon, siire, itak, sirtax, dkin, dkins, ukin, ukins) " +
-                "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11)", d.mintKAISYA, d.mintTENPO, d.mlngCD, d.mstrNM,
+                "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11) ON CONFLICT (kaisya, tenpo, cd) DO UPDATE SET nm = @p3, " +
+                "bumon = @p4, siire = @p5, itak = @p6, sirtax = @p7, dkin = @p8, dkins = @p9, ukin = @p10, ukins = @p11, deldate = 0", d.mintKAISYA, d.mintTENPO, d.mlngCD, d.mstrNM,
                 d.mintBUMON, d.mintSIIRE, d.mintITAK, d.mintSIRTAX, d.mdecDKIN, d.mdecDKINS, d.mdecUKIN, d.mdecUKINS);
         }
     }

@@ -295,7 +295,7 @@ public class MultiRowSheet : DataGridView
             try { LeaveCell(this, e); } finally { inLeave = false; }
             var r = redirect; redirect = null;
             if (e.Cancel) { StartEdit(false); return; }
-            t = r ?? (t.Y < 0 ? target() : t);
+            t = r ?? (t.Y < 0 || evenIfNone ? target() : t);   // NextCell looks again: the handler may open cells
         }
         Commit();
         if (t.Y >= 0 && t.Y < MaxMRows && t.X < ColumnCount && t != CurrentCellAddress) SetCur(t);

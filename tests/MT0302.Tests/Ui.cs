@@ -98,3 +98,30 @@ namespace MT0302.Tests
         }
     }
 }
+
+namespace MT0302.Tests
+{
+    static class Grid
+    {
+        /// <summary>A new slip of supplier siire (store 1, staff 1) with its first line open.</summary>
+        public static frmMT0302 NewSlip(string siire = "10", bool itaku = false)
+        {
+            var frm = Ui.Start();
+            frm.chkItaku.Checked = itaku;
+            Assert.Empty(Ui.Header(frm, "1", siire, "1", "2026/12/14", ""));
+            return frm;
+        }
+
+        /// <summary>Types text into the active cell and presses Enter; returns the messages (answered with answer).</summary>
+        public static List<string> Type(frmMT0302 frm, string text, DialogResult answer = DialogResult.OK)
+        {
+            return Ui.Boxes(() =>
+            {
+                frm.mrsMEISAI.ActiveCell.Text = text;
+                Ui.Key(frm.mrsMEISAI, Keys.Return);
+            }, answer);
+        }
+
+        public static string Text(frmMT0302 frm, int row, string key) => frm.mrsMEISAI[row, key].Text;
+    }
+}
