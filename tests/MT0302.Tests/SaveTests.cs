@@ -1,0 +1,139 @@
+using System.Diagnostics;
+using System.IO;
+using System.Windows.Forms;
+using MT0302;
+using Xunit;
+
+namespace MT0302.Tests
+{
+    /// <summary>Saving (F12) and receiving against an order in MT0301 (J14-J16), and a broken settings file (J2).</summary>
+    public class SaveTests
+    {
+        static object Val(string sql) => Ui.Sql(sql).Rows.Count == 0 ? null : Ui.Sql(sql).Rows[0][0];
+
+        [Fact]
+        public void J14_NewSlipSavedReadsBackEqual_WithLooseItemLine()
+        {
+            var frm = Grid.NewSlip();
+            Grid.Type(frm, "4900000000016");
+            Grid.Type(frm, "10");
+            Grid.Type(frm, "80");
+            Grid.Type(frm, "120");
+            Grid.Type(frm, "4900000000047");
+            Grid.Type(frm, "2");
+            Assert.Empty(Ui.Boxes(() => Ui.Key(frm, Keys.F12)));
+            Assert.True(frm.txtTenpo.Enabled);                       // cleared for the next slip
+            Assert.Equal(4400m, Val("SELECT tdkei FROM sitz_t WHERE denp = 8001"));
+            Assert.Equal(440m, Val("SELECT taxkin FROM sitz_t WHERE denp = 8001"));
+            Assert.Equal(2L, Val("SELECT count(*) FROM sitz_m WHERE denp = 8001 AND bara = 0"));
+            Assert.Equal(48m, Val("SELECT kosu FROM sitz_m WHERE denp = 8001 AND bara = 1 AND jan = 4900000000054"));
+
+            Ui.Key(frm, Keys.F7);
+            Assert.Empty(Ui.Header(frm, "1", "10", "1", "2026/12/14", "8001"));
+            Assert.Equal(2, frm.mrsMEISAI.MaxMRows);
+            Assert.Equal("缶コーヒー ケース", Grid.Text(frm, 1, "JAN_NM"));
+            Assert.Equal("3,600", Grid.Text(frm, 1, "DKEI"));
+            Assert.Equal("4,400", frm.lblTDkei.Text);
+            Assert.Equal("4,840", frm.txtGoukei.Text);
+            Assert.Equal("山田 太郎", frm.lblTantoNM.Text);
+        }
+
+        [Fact]
+        public void J14_ChangeAndDelete()
+        {
+            var frm = Ui.Start();
+            Ui.Key(frm, Keys.F7);
+            Ui.Header(frm, "1", "10", "1", "2026/12/10", "6001");
+            frm.mrsMEISAI.Focus();
+            frm.mrsMEISAI.ActiveCellKey = "KOSU";
+            Grid.Type(frm, "5");
+            Assert.Empty(Ui.Boxes(() => Ui.Key(frm, Keys.F12)));
+            Assert.Equal(5m, Val("SELECT kosu FROM sitz_m WHERE denp = 6001 AND gyo = 1"));
+            Assert.Equal(1400m, Val("SELECT tdkei FROM sitz_t WHERE denp = 6001"));
+            Assert.Equal(modMT0302.処理Mode.変更, modMT0302.genmMode);
+
+            Ui.Key(frm, Keys.F8);
+            Ui.Header(frm, "1", "10", "1", "2026/12/10", "6001");
+            Assert.Empty(Ui.Boxes(() => Ui.Key(frm, Keys.F12)));
+            Assert.Equal(0L, Val("SELECT count(*) FROM sitz_t WHERE denp = 6001"));
+            Assert.Equal(0L, Val("SELECT count(*) FROM sitz_m WHERE denp = 6001"));
+        }
+
+        static System.Collections.Generic.List<string> Order(frmMT0302 frm, string denp)
+        {
+            Ui.Enter(frm.txtTenpo, "1");
+            return Ui.Boxes(() => Ui.Enter(frm.txtH_Denp, denp));
+        }
+
+        [Fact]
+        public void J15_OrderLoadsWithTotals()
+        {
+            var frm = Ui.Start("MT0301");
+            Assert.Empty(Order(frm, "5001"));
+            Assert.Equal(2, frm.mrsMEISAI.MaxMRows);
+            Assert.Equal("5001", frm.txtDenp.Text);
+            Assert.Equal("東京食品", frm.lblSiireNM.Text);
+            Assert.Equal("2026/12/10", frm.txtDDate.Text);
+            Assert.Equal("定期発注", frm.txtBiko.Text);
+            Assert.Equal("5,520", frm.lblTDkei.Text);
+            Assert.Equal("6,072", frm.txtGoukei.Text);
+            Assert.True(frm.CntFP.mcntFPintF_FUNC[12]);
+        }
+
+        [Fact]
+        public void OrderNotFoundAmbiguousPartlyAndAlreadyReceived()
+        {
+            var frm = Ui.Start("MT0301");
+            Assert.Equal(new[] { "この発注伝票はありません。\r\n    処理を中止します" }, Order(frm, "9999"));
+            Assert.Equal(new[] { "この発注伝票番号は複数あります。\r\n    検索で選択して下さい。" }, Order(frm, "5004"));
+            Assert.StartsWith("この発注伝票は、既に仕入処理されているものがあります。", Order(frm, "5002")[0]);
+            Assert.Equal(0, frm.mrsMEISAI.MaxMRows);
+            Assert.Equal(new[] { "既に仕入登録されたデータです。" }, Order(frm, "5003"));
+            Assert.Equal(modMT0302.処理Mode.変更, modMT0302.genmMode);
+            Assert.Equal("7002", frm.txtDenp.Text);
+            Assert.Equal("5,520", frm.lblTDkei.Text);
+            Assert.Equal("552", frm.txtTAX.Text);
+        }
+
+        [Fact]
+        public void J16_CorrectedQuantityBooksReceiptIntoOrder()
+        {
+            var frm = Ui.Start("MT0301");
+            Order(frm, "5001");
+            frm.mrsMEISAI.Focus();
+            frm.mrsMEISAI.ActiveCellKey = "TEISEI";
+            Grid.Type(frm, "20");
+            Assert.Equal("1,600", Grid.Text(frm, 0, "DKEI"));
+            Assert.Equal("5,200", frm.lblTDkei.Text);
+            Assert.Empty(Ui.Boxes(() => Ui.Key(frm, Keys.F12)));
+            Assert.Equal(20m, Val("SELECT sikosu FROM hacy_m WHERE denp = 5001 AND gyo = 1"));
+            Assert.Equal(5001, Val("SELECT sidenp FROM hacy_m WHERE denp = 5001 AND gyo = 2"));
+            Assert.Equal(20261210, Val("SELECT sidate FROM hacy_m WHERE denp = 5001 AND gyo = 2"));
+            Assert.Equal(5200m, Val("SELECT tdkei FROM sitz_t WHERE denp = 5001"));
+            Assert.Equal(new[] { "既に仕入登録されたデータです。" }, Order(frm, "5001"));
+        }
+
+        [Fact]
+        public void J2_BrokenSettingsFileEndsWithMessage()
+        {
+            string src = System.AppDomain.CurrentDomain.BaseDirectory;
+            string dir = Path.Combine(Path.GetTempPath(), "mt0302-j2");
+            Directory.CreateDirectory(dir);
+            foreach (string f in Directory.GetFiles(src)) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)), true);
+            File.WriteAllText(Path.Combine(dir, "MT0302.xml"), File.ReadAllText(Path.Combine(src, "MT0302.xml")).Replace("店舗,1,0,5,1,0,,,", "店舗,x"));
+            var p = Process.Start(new ProcessStartInfo("mono", Path.Combine(dir, "MT0302.exe")) { UseShellExecute = false });
+            string found = "";
+            for (int i = 0; i < 100 && found == ""; i++)     // the message box is the only window it shows
+            {
+                System.Threading.Thread.Sleep(200);
+                var x = Process.Start(new ProcessStartInfo("xdotool", "search --onlyvisible --name .") { UseShellExecute = false, RedirectStandardOutput = true });
+                found = x.StandardOutput.ReadToEnd().Trim();
+                x.WaitForExit();
+            }
+            Assert.NotEqual("", found);
+            Assert.False(p.WaitForExit(1000));                // it waits for the message to be read
+            Process.Start("xdotool", "key --window " + found.Split('\n')[0] + " Return").WaitForExit();
+            Assert.True(p.WaitForExit(20000));
+        }
+    }
+}
