@@ -121,19 +121,13 @@ namespace MT0302.Tests
             Directory.CreateDirectory(dir);
             foreach (string f in Directory.GetFiles(src)) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)), true);
             File.WriteAllText(Path.Combine(dir, "MT0302.xml"), File.ReadAllText(Path.Combine(src, "MT0302.xml")).Replace("店舗,1,0,5,1,0,,,", "店舗,x"));
-            var p = Process.Start(new ProcessStartInfo("mono", Path.Combine(dir, "MT0302.exe")) { UseShellExecute = false });
-            string found = "";
-            for (int i = 0; i < 100 && found == ""; i++)     // the message box is the only window it shows
-            {
-                System.Threading.Thread.Sleep(200);
-                var x = Process.Start(new ProcessStartInfo("xdotool", "search --onlyvisible --name .") { UseShellExecute = false, RedirectStandardOutput = true });
-                found = x.StandardOutput.ReadToEnd().Trim();
-                x.WaitForExit();
-            }
-            Assert.NotEqual("", found);
-            Assert.False(p.WaitForExit(1000));                // it waits for the message to be read
-            Process.Start("xdotool", "key --window " + found.Split('\n')[0] + " Return").WaitForExit();
-            Assert.True(p.WaitForExit(20000));
+            // on a display of its own, where the message box is the only window; it must wait for Enter, then end
+            File.WriteAllText(Path.Combine(dir, "j2.sh"), "mono \"$1\" & p=$!\nfor i in $(seq 100); do sleep 0.2; " +
+                "w=$(xdotool search --onlyvisible --name . | head -1); [ -n \"$w\" ] && break; done\n" +
+                "[ -n \"$w\" ] || exit 3\nsleep 1; kill -0 $p || exit 4\nxdotool key --window $w Return\nwait $p; exit 0\n");
+            var p = Process.Start(new ProcessStartInfo("xvfb-run", "-a sh " + Path.Combine(dir, "j2.sh") + " " + Path.Combine(dir, "MT0302.exe")) { UseShellExecute = false });
+            Assert.True(p.WaitForExit(60000));
+            Assert.Equal(0, p.ExitCode);
         }
     }
 }
