@@ -83,7 +83,8 @@ namespace MT0302
         /// <summary>F12: saves the slip (new or change), or deletes it; in MT0301 the order lines get the receipt.</summary>
         private void subF12_実行()
         {
-            if (!Validate()) return;
+            // the field being left is validated first, as a move to another field does (the grid commits its cell)
+            txtGoukei.Focus();
             modMT0302.gobjCommDB.pfcBeginTrans();
             try
             {
@@ -278,6 +279,7 @@ namespace MT0302
         private void subDisp_MeisaiArray(int intMRow)
         {
             ClsSITZ.Data_M udtM = modMT0302.gudtMeisai[intMRow + 1];
+            mrsMEISAI[intMRow, "BUMON"].Value = udtM.intBUMON;
             mrsMEISAI[intMRow, "KOSU"].Value = udtM.decKOSU;
             mrsMEISAI[intMRow, "DKIN"].Value = udtM.decDKINN;
             mrsMEISAI[intMRow, "DKEI"].Value = udtM.decDKEIN;

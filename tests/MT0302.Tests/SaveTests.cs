@@ -105,11 +105,16 @@ namespace MT0302.Tests
             Grid.Type(frm, "20");
             Assert.Equal("1,600", Grid.Text(frm, 0, "DKEI"));
             Assert.Equal("5,200", frm.lblTDkei.Text);
+            frm.mrsMEISAI.ActiveCellKey = "UKIN";
+            Ui.Key(frm.mrsMEISAI, Keys.Return);
+            Assert.Equal(1, frm.mrsMEISAI.ActiveMRowIndex);
+            frm.mrsMEISAI.ActiveCell.Text = "40";                  // F12 without Enter
             Assert.Empty(Ui.Boxes(() => Ui.Key(frm, Keys.F12)));
             Assert.Equal(20m, Val("SELECT sikosu FROM hacy_m WHERE denp = 5001 AND gyo = 1"));
             Assert.Equal(5001, Val("SELECT sidenp FROM hacy_m WHERE denp = 5001 AND gyo = 2"));
+            Assert.Equal(40m, Val("SELECT sikosu FROM hacy_m WHERE denp = 5001 AND gyo = 2"));
             Assert.Equal(20261210, Val("SELECT sidate FROM hacy_m WHERE denp = 5001 AND gyo = 2"));
-            Assert.Equal(5200m, Val("SELECT tdkei FROM sitz_t WHERE denp = 5001"));
+            Assert.Equal(4600m, Val("SELECT tdkei FROM sitz_t WHERE denp = 5001"));
             Assert.Equal(new[] { "既に仕入登録されたデータです。" }, Order(frm, "5001"));
         }
 
