@@ -275,18 +275,9 @@ namespace MT0302
             subCell_KOSU(intMRow, udtM.decKOSU);
         }
 
-        /// <summary>Shows the line array of grid row intMRow in its cells and numbers the row once it holds a line.</summary>
         private void subDisp_MeisaiArray(int intMRow)
         {
-            ClsSITZ.Data_M udtM = modMT0302.gudtMeisai[intMRow + 1];
-            mrsMEISAI[intMRow, "BUMON"].Value = udtM.intBUMON;
-            mrsMEISAI[intMRow, "KOSU"].Value = udtM.decKOSU;
-            mrsMEISAI[intMRow, "DKIN"].Value = udtM.decDKINN;
-            mrsMEISAI[intMRow, "DKEI"].Value = udtM.decDKEIN;
-            mrsMEISAI[intMRow, "UKIN"].Value = udtM.decUKINN;
-            mrsMEISAI[intMRow, "UKEI"].Value = udtM.decUKEIN;
-            if (udtM.lngJAN != 0 || udtM.intBUMON != 0)
-                mrsMEISAI.RowHeaders[intMRow, 0, 0].Caption = (intMRow + 1).ToString();
+            modMT0302.sub表示MrsRow(mrsMEISAI, intMRow);
         }
 
         /// <summary>True when all lines of the order come from one order date.</summary>

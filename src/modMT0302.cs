@@ -114,7 +114,6 @@ namespace MT0302
                 int r = i - 1;
                 ClsSITZ.Data_M m = gudtMeisai[i];
                 bool blnOK = true;
-                mrs.RowHeaders[r, 0, 0].Caption = i.ToString();
                 mrs[r, "JAN"].Value = m.lngJAN;
                 if (m.lngJAN == 0)
                     mrs[r, "JAN_NM"].Value = modMessage.gstrMsg部門扱い;
@@ -124,22 +123,17 @@ namespace MT0302
                     gobjSYOHN.mudtSYOHN[0].mintKAISYA = gintIni会社;
                     gobjSYOHN.mudtSYOHN[0].mintTENPO = udtKey.intTENPO;
                     gobjSYOHN.mudtSYOHN[0].mlngCD = m.lngJAN;
-                    blnOK = gobjSYOHN.fnc商品_get();
+                    blnOK = gobjSYOHN.fnc商品_get() && gobjSYOHN.mudtSYOHN[0].mintDELDATE == 0;
                     mrs[r, "JAN_NM"].Value = blnOK ? gobjSYOHN.mudtSYOHN[0].mstrNM : modMessage.gstrMsg商品未登録;
                 }
                 gobjBumon.mudtBUMON = new clsBUMON.mclsBUMON.Data[1];
                 gobjBumon.mudtBUMON[0].mintKAISYA = gintIni会社;
                 gobjBumon.mudtBUMON[0].mintCD = m.intBUMON;
                 blnOK &= gobjBumon.fnc部門_get();
-                mrs[r, "BUMON"].Value = m.intBUMON;
                 mrs[r, "BUMON_NM"].Value = gobjBumon.mudtBUMON[0].mstrNM;
                 mrs[r, "TAX"].Value = m.intTAXKUBN == 0 ? "外税" : m.intTAXKUBN == 1 ? "内税" : "非課税";
-                mrs[r, "KOSU"].Value = m.decKOSU;
                 mrs[r, "TEISEI"].Value = m.decKOSU;
-                mrs[r, "DKIN"].Value = m.decDKINN;
-                mrs[r, "DKEI"].Value = m.decDKEIN;
-                mrs[r, "UKIN"].Value = m.decUKINN;
-                mrs[r, "UKEI"].Value = m.decUKEIN;
+                sub表示MrsRow(mrs, r);
                 // 未登録の商品・部門は エラー明細
                 if (!blnOK)
                 {
@@ -147,6 +141,20 @@ namespace MT0302
                     mrs.MRows[r].BackColor = Color.Orange;
                 }
             }
+        }
+
+        /// <summary>Shows the line array of grid row r in its cells and numbers the row once it holds a line.</summary>
+        public static void sub表示MrsRow(MultiRowSheet mrs, int r)
+        {
+            ClsSITZ.Data_M m = gudtMeisai[r + 1];
+            mrs[r, "BUMON"].Value = m.intBUMON;
+            mrs[r, "KOSU"].Value = m.decKOSU;
+            mrs[r, "DKIN"].Value = m.decDKINN;
+            mrs[r, "DKEI"].Value = m.decDKEIN;
+            mrs[r, "UKIN"].Value = m.decUKINN;
+            mrs[r, "UKEI"].Value = m.decUKEIN;
+            if (m.lngJAN != 0 || m.intBUMON != 0)
+                mrs.RowHeaders[r, 0, 0].Caption = (r + 1).ToString();
         }
 
         /// <summary>A set item sold loose needs its loose item for the store: "" when it is there, else a message.</summary>

@@ -149,6 +149,17 @@ namespace MT0302.Tests
         }
 
         [Fact]
+        public void ErrorLinesPointedOutWhenPartnerBecomesRegistered()
+        {
+            var frm = Ui.Start();
+            Ui.Key(frm, Keys.F7);
+            Ui.Header(frm, "1", "30", "2", "2026/12/11", "6002");
+            Assert.Equal(Color.Orange, frm.mrsMEISAI.MRows[1].BackColor);
+            Assert.Equal(Color.Red, frm.lblTyouaiNM.BackColor);
+            Assert.Equal(new[] { "エラーの明細があります。 行: 2\r\n確認して下さい。" }, Ui.Boxes(() => Ui.Enter(frm.txtTyouai, "100")));
+        }
+
+        [Fact]
         public void J17_F1Closes_F6ChoosesNew()
         {
             var frm = Ui.Start();
