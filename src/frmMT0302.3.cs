@@ -95,7 +95,7 @@ namespace MT0302
                     if (fncMake仕入Data(modMT0302.genmMode) < 0)
                     {
                         modMT0302.gobjCommDB.pfcEndTrans(false);
-                        MessageBox.Show("ばら商品が登録されていません。 登録出来ません。", "確認", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                        MessageBox.Show(modMessage.gstrMsgバラ未登録, "確認", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                         return;
                     }
                     modMT0302.gobjSITZ.mudtT = modMT0302.gudtGoukei;
@@ -143,7 +143,7 @@ namespace MT0302
                 ctl.Enabled = true;
             txtDenp.Enabled = !blnMT0301;
             txtUnsou.Enabled = txtNEBIK.Enabled = txtTAX.Enabled = false;
-            txtUnsou.Text = txtNEBIK.Text = txtTAX.Text = txtGoukei.Text = "0";
+            txtUnsou.Text = txtNEBIK.Text = txtTAX.Text = "0";
             mdecOldTax = 0;
             subTotal_Mrs(true);
             // 入荷(MT0301)は 訂正数だけを入力
@@ -235,7 +235,6 @@ namespace MT0302
             sub表示_1伝票(modMT0302.genmMode);
             txtTyouai.Text = udtKey.intCYOUAI.ToString();
             txtTyouai_Validated(txtTyouai, EventArgs.Empty);
-            chkTOKUBAI.Checked = modMT0302.gudtMeisai[1].intTOKUBAI != 0;
         }
 
         /// <summary>Points out the lines flagged as errors.</summary>

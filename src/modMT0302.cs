@@ -162,7 +162,7 @@ namespace MT0302
         {
             object objBara = gobjCommDB.pfcGetValue("SELECT s.bara_cd FROM syohn_set s JOIN syohn b ON b.kaisya = s.kaisya AND b.cd = s.bara_cd " +
                 "AND b.tenpo IN (@p1, 0) AND b.deldate = 0 WHERE s.kaisya = @p0 AND s.cd = @p2 LIMIT 1", gintIni会社, intTENPO, lngCD);
-            return objBara == null ? "ばら商品が登録されていません。 登録出来ません。" : "";
+            return objBara == null ? modMessage.gstrMsgバラ未登録 : "";
         }
 
         /// <summary>

@@ -150,7 +150,6 @@ namespace MT0302.Tests
             Ui.Call(frm, "mrsMEISAI_MouseMove", mrs, new MouseEventArgs(MouseButtons.None, 0, mrs.RowHeadersWidth + 10, 30, 0));
             Ui.Dialog("商品選択", f =>
             {
-                f.Controls.Find("txtSearch", true).FirstOrDefault();
                 var lvw = f.Controls.OfType<ListView>().First();
                 var txt = f.Controls.OfType<TextBox>().First();
                 txt.Text = "ガム";
