@@ -171,10 +171,11 @@ namespace MT0302
                 return -1;
             }
 
-            // Grows both parallel arrays before any indexing at row+1, with room for 5 more rows.
+            // Grows both parallel arrays before any indexing at row+1, as soon as they hold no slot
+            // for the "*" row that this call may append, with room for 5 more rows.
             // Example: MaxMRows 10 gives length 16, so index 1..15 is valid. CopyArray keeps the
             // existing entries.
-            if (modMT0302.gudtMeisai.Length <= mrsMEISAI.MaxMRows)
+            if (modMT0302.gudtMeisai.Length <= checked(mrsMEISAI.MaxMRows + 1))
             {
                 modMT0302.gudtMeisai = (clsSITZ.ClsSITZ.Data_M[])Utils.CopyArray((Array)modMT0302.gudtMeisai, new clsSITZ.ClsSITZ.Data_M[checked(mrsMEISAI.MaxMRows + 5 + 1)]);
                 modMT0302.gudtIniValue = (modMT0302.MasterInfo[])Utils.CopyArray((Array)modMT0302.gudtIniValue, new modMT0302.MasterInfo[checked(mrsMEISAI.MaxMRows + 5 + 1)]);

@@ -294,7 +294,8 @@ public class MultiRowSheet : DataGridView
             redirect = null; inLeave = true;
             try { LeaveCell(this, e); } finally { inLeave = false; }
             var r = redirect; redirect = null;
-            if (e.Cancel) { StartEdit(false); return; }
+            // cancelled: the cursor stays, and the keyboard comes back from a message box the handler showed
+            if (e.Cancel) { if (!ContainsFocus && Contains(FindForm()?.ActiveControl)) Focus(); StartEdit(false); return; }
             t = r ?? (t.Y < 0 || evenIfNone ? target() : t);   // NextCell looks again: the handler may open cells
         }
         Commit();

@@ -36,6 +36,8 @@ namespace MT0302.Tests
         {
             var frm = Grid.NewSlip();
             Assert.Equal(new[] { "ＪＡＮコードのチェックデジットが違います。" }, Grid.Type(frm, "4900000000017"));
+            Assert.True(frm.mrsMEISAI.ContainsFocus && frm.mrsMEISAI.IsCurrentCellInEditMode);   // the keyboard is back in the cell
+            Assert.Equal(0, frm.mrsMEISAI.ActiveMRowIndex);
             Assert.Equal(new[] { "コードは数字で入力して下さい。" }, Grid.Type(frm, "49A"));
             Ui.Dialog("商品簡易登録", null, () => Assert.Empty(Grid.Type(frm, "4900000000078")));   // deleted: registration cancelled
             Assert.Equal(new[] { modMessage.gstrMsg仕入先不一致 }, Grid.Type(frm, "4900000000023", DialogResult.No));

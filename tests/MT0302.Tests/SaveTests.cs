@@ -39,6 +39,30 @@ namespace MT0302.Tests
         }
 
         [Fact]
+        public void SlipOfMoreLinesThanSpareSlotsSavesAndReadsBack()
+        {
+            var frm = Grid.NewSlip();
+            for (int i = 0; i < 7; i++)
+            {
+                Assert.Empty(Grid.Type(frm, i % 2 == 0 ? "4900000000016" : "49000016"));
+                Grid.Type(frm, "1");
+                Ui.Key(frm.mrsMEISAI, Keys.Return);   // cost and price as they are
+                Ui.Key(frm.mrsMEISAI, Keys.Return);
+            }
+            Assert.Equal("*", frm.mrsMEISAI.RowHeaders[7, 0, 0].Caption);
+            string tdkei = frm.lblTDkei.Text, goukei = frm.txtGoukei.Text;
+            Assert.Empty(Ui.Boxes(() => Ui.Key(frm, Keys.F12)));
+            Assert.Equal(7L, Val("SELECT count(*) FROM sitz_m WHERE denp = 8001"));
+
+            Ui.Key(frm, Keys.F7);
+            Assert.Empty(Ui.Header(frm, "1", "10", "1", "2026/12/14", "8001"));
+            Assert.Equal(7, frm.mrsMEISAI.MaxMRows);
+            Assert.Equal("ガム", Grid.Text(frm, 5, "JAN_NM"));
+            Assert.Equal("7", frm.lblTkosu.Text);
+            Assert.Equal((tdkei, goukei), (frm.lblTDkei.Text, frm.txtGoukei.Text));
+        }
+
+        [Fact]
         public void J14_ChangeAndDelete()
         {
             var frm = Ui.Start();
