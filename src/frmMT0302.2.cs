@@ -316,8 +316,10 @@ namespace MT0302
                             return 0;
                         }
 
+                        // A department code that is not a number is refused without a message.
                         // The same department with no error means nothing changed; reload and
                         // recalculation are skipped.
+                        if (!Information.IsNumeric(mrsMEISAI.ActiveCell.Text)) return -1;
                         if ((modMT0302.gudtMeisai[checked(intMRow + 1)].intBUMON == Conversions.ToInteger(mrsMEISAI.ActiveCell.Text) && Operators.CompareString(mrsMEISAI.ActiveCell.Text, "0", false) != 0) & modMT0302.gudtMeisai[checked(intMRow + 1)].intERR == 0)
                         {
                             return 0;
@@ -347,20 +349,23 @@ namespace MT0302
 
                 case "KOSU":
                     {
-                        // Conversions.ToDecimal throws on non-numeric text. Quantity, cost and
-                        // price cells are not validated here.
+                        // Non-numeric text in a quantity, cost or price cell is refused without
+                        // a message, and the cursor stays on it.
+                        if (!Information.IsNumeric(mrsMEISAI.ActiveCell.Text)) return -1;
                         subCell_KOSU(intMRow, Conversions.ToDecimal(mrsMEISAI.ActiveCell.Text));
                         break;
                     }
 
                 case "DKIN":
                     {
+                        if (!Information.IsNumeric(mrsMEISAI.ActiveCell.Text)) return -1;
                         subCell_DKIN(intMRow, Conversions.ToDecimal(mrsMEISAI.ActiveCell.Text));
                         break;
                     }
 
                 case "UKIN":
                     {
+                        if (!Information.IsNumeric(mrsMEISAI.ActiveCell.Text)) return -1;
                         subCell_UKIN(intMRow, Conversions.ToDecimal(mrsMEISAI.ActiveCell.Text));
                         break;
                     }

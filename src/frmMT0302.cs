@@ -188,7 +188,7 @@ namespace MT0302
             this.mintPosX1_mrsBUMON = this.mintPosX1_mrsBUMON + work_Mrs.ColumnHeaders[2, 0].Size.Width;
             this.mintPosX1_mrsBUMON = this.mintPosX1_mrsBUMON + work_Mrs.ColumnHeaders[3, 0].Size.Width;
             // 位置X2
-            this.mintPosX2_mrsBUMON = this.mintPosX1_mrsBUMON + work_Mrs.ColumnHeaders[3, 0].Size.Width;
+            this.mintPosX2_mrsBUMON = this.mintPosX1_mrsBUMON + work_Mrs.ColumnHeaders[4, 0].Size.Width;
 
             work_Mrs = null;
         }
@@ -206,9 +206,10 @@ namespace MT0302
             XmlSerializer objReader = new XmlSerializer(typeof(frmMT0302.XmlData));
             // Encoding.Default is the system ANSI code page, so the settings file must be saved in
             // that encoding for the Japanese text to read correctly.
-            StreamReader objFileStrm = new StreamReader(strPath, System.Text.Encoding.Default);
+            StreamReader objFileStrm = null;
             try
             {
+                objFileStrm = new StreamReader(strPath, System.Text.Encoding.Default);
                 mXml画面定義 = ((frmMT0302.XmlData)objReader.Deserialize(objFileStrm));
                 objFileStrm.Close();
                 //
@@ -218,8 +219,8 @@ namespace MT0302
             catch (Exception ex)
             {
                 // The stream is closed on both paths. The success path closes it before the screen
-                // is set up.
-                objFileStrm.Close();
+                // is set up; a missing file leaves none to close.
+                if (objFileStrm != null) objFileStrm.Close();
                 string strErrMsg = "運用設定情報の取得エラー\r\nプログラムを終了します";
                 MessageBox.Show(strErrMsg, "確認", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 ProjectData.EndApp();

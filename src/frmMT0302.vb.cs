@@ -33,6 +33,10 @@ namespace MT0302
             bool isTeiseiCell = Operators.CompareString(activeCellKey, "TEISEI", false) == 0;
             if (isTeiseiCell)
             {
+                if (!Information.IsNumeric(this.mrsMEISAI.ActiveCell.Text))
+                {
+                    return false;
+                }
                 newKosu = Conversions.ToDecimal(this.mrsMEISAI.ActiveCell.Text);
                 // Grid rows are 0-based but gudtMeisai is 1-based, so grid row r is gudtMeisai[r +
                 // 1]. Nothing is recalculated when the corrected quantity equals the stored one.
@@ -58,8 +62,7 @@ namespace MT0302
                     this.subTotal_Mrs(true);
                 }
             }
-            // Always true; a value the conversion cannot read raises an exception rather than
-            // returning false.
+            // False only for a corrected quantity that is not a number; nothing is changed then.
             return true;
         }
 
@@ -179,8 +182,8 @@ namespace MT0302
             // Discount, freight and tax are read back from the text boxes, so manual edits there
             // take effect; subTotal_ALL then overwrites discount and freight with whole-number
             // values.
-            modMT0302.gudtGoukei.decNEBIKI = Conversions.ToDecimal(this.txtNEBIK.Text);
-            modMT0302.gudtGoukei.decSORYO = Conversions.ToDecimal(this.txtUnsou.Text);
+            modMT0302.gudtGoukei.decNEBIKI = modMyTool.fncCheck_CLng(this.txtNEBIK.Text);
+            modMT0302.gudtGoukei.decSORYO = modMyTool.fncCheck_CLng(this.txtUnsou.Text);
             modMT0302.gudtGoukei.decTAXKIN = modMyTool.fncCheck_CLng(this.txtTAX.Text);
             this.subTotal_ALL();
         }

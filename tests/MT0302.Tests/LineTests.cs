@@ -88,6 +88,8 @@ namespace MT0302.Tests
             Assert.Equal("部門扱い", Grid.Text(frm, 0, "JAN_NM"));
             Assert.Equal("BUMON", frm.mrsMEISAI.ActiveCellKey);
             Assert.Equal(new[] { modMessage.gstrMsg部門未登録 }, Grid.Type(frm, "9"));
+            Assert.Empty(Grid.Type(frm, ""));              // a blank code is refused without a message
+            Assert.Equal("BUMON", frm.mrsMEISAI.ActiveCellKey);
             Assert.Empty(Grid.Type(frm, "2"));
             Assert.Equal("日用品", Grid.Text(frm, 0, "BUMON_NM"));
             Assert.Equal("外税", Grid.Text(frm, 0, "TAX"));
@@ -98,6 +100,8 @@ namespace MT0302.Tests
         {
             var frm = Grid.NewSlip();
             Grid.Type(frm, "4900000000016");
+            Grid.Type(frm, "");                          // a blank quantity is refused, the cursor stays
+            Assert.Equal("KOSU", frm.mrsMEISAI.ActiveCellKey);
             Grid.Type(frm, "10");
             Assert.Equal("800", Grid.Text(frm, 0, "DKEI"));
             Assert.Equal("1,200", Grid.Text(frm, 0, "UKEI"));
@@ -110,6 +114,9 @@ namespace MT0302.Tests
             Assert.Equal(97m, modMT0302.gudtMeisai[1].decDKINS);
             Grid.Type(frm, "130");
             Assert.Equal("1,300", Grid.Text(frm, 0, "UKEI"));
+            Assert.Equal("990", frm.txtGoukei.Text);
+            Ui.Enter(frm.txtNEBIK, "");                 // an emptied discount counts as 0
+            Assert.Equal("0", frm.txtNEBIK.Text);
             Assert.Equal("990", frm.txtGoukei.Text);
         }
 

@@ -126,6 +126,9 @@ namespace MT0302.Tests
             Order(frm, "5001");
             frm.mrsMEISAI.Focus();
             frm.mrsMEISAI.ActiveCellKey = "TEISEI";
+            Grid.Type(frm, "");                                     // not a number: nothing changes
+            Assert.Equal("1,920", Grid.Text(frm, 0, "DKEI"));
+            frm.mrsMEISAI.ActiveCellKey = "TEISEI";
             Grid.Type(frm, "20");
             Assert.Equal("1,600", Grid.Text(frm, 0, "DKEI"));
             Assert.Equal("5,200", frm.lblTDkei.Text);
@@ -142,14 +145,17 @@ namespace MT0302.Tests
             Assert.Equal(new[] { "既に仕入登録されたデータです。" }, Order(frm, "5001"));
         }
 
-        [Fact]
-        public void J2_BrokenSettingsFileEndsWithMessage()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void J2_BrokenOrMissingSettingsFileEndsWithMessage(bool missing)
         {
             string src = System.AppDomain.CurrentDomain.BaseDirectory;
             string dir = Path.Combine(Path.GetTempPath(), "mt0302-j2");
             Directory.CreateDirectory(dir);
             foreach (string f in Directory.GetFiles(src)) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)), true);
             File.WriteAllText(Path.Combine(dir, "MT0302.xml"), File.ReadAllText(Path.Combine(src, "MT0302.xml")).Replace("店舗,1,0,5,1,0,,,", "店舗,x"));
+            if (missing) File.Delete(Path.Combine(dir, "MT0302.xml"));
             // on a display of its own, where the message box is the only window; it must wait for Enter, then end
             File.WriteAllText(Path.Combine(dir, "j2.sh"), "mono \"$1\" & p=$!\nfor i in $(seq 100); do sleep 0.2; " +
                 "w=$(xdotool search --onlyvisible --name . | head -1); [ -n \"$w\" ] && break; done\n" +
