@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using System.Runtime.CompilerServices;
-using MT0302;
 using clsHACY;
 using clsSITZ;
 using Microsoft.VisualBasic.CompilerServices;
@@ -17,8 +15,7 @@ namespace MT0302
             // goes back to the grid when the check fails.
             if (0 <= mrsMEISAI.ActiveMRowIndex)
             {
-                bool isInvalid = !this.fncCheckSet_MrsValue(RuntimeHelpers.GetObjectValue(sender));
-                if (isInvalid)
+                if (!this.fncCheckSet_MrsValue(sender))
                 {
                     mrsMEISAI.Focus();
                 }
@@ -29,9 +26,7 @@ namespace MT0302
         {
             decimal newKosu = 0m;
             int activeMRowIndex = mrsMEISAI.ActiveMRowIndex;
-            string activeCellKey = mrsMEISAI.ActiveCellKey;
-            bool isTeiseiCell = Operators.CompareString(activeCellKey, "TEISEI", false) == 0;
-            if (isTeiseiCell)
+            if (Operators.CompareString(mrsMEISAI.ActiveCellKey, "TEISEI", false) == 0)
             {
                 if (!Information.IsNumeric(this.mrsMEISAI.ActiveCell.Text))
                 {
@@ -40,8 +35,7 @@ namespace MT0302
                 newKosu = Conversions.ToDecimal(this.mrsMEISAI.ActiveCell.Text);
                 // Grid rows are 0-based but gudtMeisai is 1-based, so grid row r is gudtMeisai[r +
                 // 1]. Nothing is recalculated when the corrected quantity equals the stored one.
-                bool isChanged = modMT0302.gudtMeisai[activeMRowIndex + 1].decKOSU != newKosu;
-                if (isChanged)
+                if (modMT0302.gudtMeisai[activeMRowIndex + 1].decKOSU != newKosu)
                 {
                     int meisaiIndex = activeMRowIndex + 1;
                     modMT0302.gudtMeisai[meisaiIndex].decKOSU = newKosu;
@@ -68,12 +62,10 @@ namespace MT0302
 
         private bool fnc表示_合計項目(ClsSITZ.Data_T mudtT)
         {
-            bool result = true;
             // The grand total is cost, plus tax, plus freight, minus discount. For example 10,000
             // + 800 + 500 - 300 gives 11,000.
             decimal total = mudtT.decTDKEIN + mudtT.decTAXKIN + mudtT.decSORYO - mudtT.decNEBIKI;
-            bool useDecimalQty = modMT0302.gbln数量少数桁;
-            if (useDecimalQty)
+            if (modMT0302.gbln数量少数桁)
             {
                 this.lblTkosu.Text = Strings.Format(mudtT.decTKOSU, "##,###,###,##0.00");
             }
@@ -87,7 +79,7 @@ namespace MT0302
             this.txtTAX.Text = Strings.Format(mudtT.decTAXKIN, "##,###,###,##0");
             this.txtNEBIK.Text = Strings.Format(mudtT.decNEBIKI, "##,###,###,##0");
             this.txtUnsou.Text = Strings.Format(mudtT.decSORYO, "##,###,###,##0");
-            return result;
+            return true;
         }
 
         private void subTotal_Mrs(bool blnDsp = true)
@@ -107,8 +99,7 @@ namespace MT0302
                     // Rows marked for deletion are left out of every total. The loop walks
                     // 1..MaxMRows of the 1-based gudtMeisai, which is allocated with spare slots
                     // beyond the lines that were read.
-                    bool isActive = modMT0302.gudtMeisai[i].intchkDelete == 0;
-                    if (isActive)
+                    if (modMT0302.gudtMeisai[i].intchkDelete == 0)
                     {
                         totalKosu += modMT0302.gudtMeisai[i].decKOSU;
                         totalDkei += modMT0302.gudtMeisai[i].decDKEI;
@@ -137,22 +128,18 @@ namespace MT0302
                     }
                 }
             }
-            decimal TotalTax = default(decimal);
             // Tax is worked out only on the kind-0 cost base, as the tax-inclusive amount minus
             // the base. For example a base of 10,000 that becomes 10,800 gives 800 tax.
             decimal taxIncluded = modMyTool.fncGet税込額(modMT0302.gudtGoukei.decSZEI_TAISYO_D, modMT0302.gintTAXCOMP, 0);
-            TotalTax = taxIncluded - modMT0302.gudtGoukei.decSZEI_TAISYO_D;
+            decimal TotalTax = taxIncluded - modMT0302.gudtGoukei.decSZEI_TAISYO_D;
             // The computed tax is zeroed unless the company tax kind is 1.
-            bool noTax = modMT0302.gintTAXKUBN != 1;
-            if (noTax)
+            if (modMT0302.gintTAXKUBN != 1)
             {
                 TotalTax = default(decimal);
             }
-            bool showTotals = blnDsp;
-            if (showTotals)
+            if (blnDsp)
             {
-                bool useDecimalQty = modMT0302.gbln数量少数桁;
-                if (useDecimalQty)
+                if (modMT0302.gbln数量少数桁)
                 {
                     this.lblTkosu.Text = Strings.Format(totalKosu, "##,###,###,##0.00");
                 }
@@ -164,8 +151,7 @@ namespace MT0302
                 this.lblTUkei.Text = Strings.Format(totalUkein, "##,###,###,##0");
                 // The tax box is rewritten only when the computed tax differs from the last one,
                 // so a value the user typed stays in place until the lines change the tax.
-                bool taxChanged = this.mdecOldTax != TotalTax;
-                if (taxChanged)
+                if (this.mdecOldTax != TotalTax)
                 {
                     this.txtTAX.Text = Strings.Format(TotalTax, "##,###,###,##0");
                 }
@@ -196,23 +182,19 @@ namespace MT0302
             int soryo = 0;
             // Empty boxes are set to "0" first so the integer parses below get a number; the boxes
             // show the change.
-            bool isDkeiEmpty = Operators.CompareString(this.lblTDkei.Text, "", false) == 0;
-            if (isDkeiEmpty)
+            if (Operators.CompareString(this.lblTDkei.Text, "", false) == 0)
             {
                 this.lblTDkei.Text = "0";
             }
-            bool isUnsouEmpty = Operators.CompareString(this.txtUnsou.Text, "", false) == 0;
-            if (isUnsouEmpty)
+            if (Operators.CompareString(this.txtUnsou.Text, "", false) == 0)
             {
                 this.txtUnsou.Text = "0";
             }
-            bool isNebikEmpty = Operators.CompareString(this.txtNEBIK.Text, "", false) == 0;
-            if (isNebikEmpty)
+            if (Operators.CompareString(this.txtNEBIK.Text, "", false) == 0)
             {
                 this.txtNEBIK.Text = "0";
             }
-            bool isTaxEmpty = Operators.CompareString(this.txtTAX.Text, "", false) == 0;
-            if (isTaxEmpty)
+            if (Operators.CompareString(this.txtTAX.Text, "", false) == 0)
             {
                 this.txtTAX.Text = "0";
             }
@@ -242,8 +224,7 @@ namespace MT0302
             modMT0302.gudtGoukei.intITAK = Conversions.ToInteger(Interaction.IIf(chkItaku.Checked, 1, 0));
             // A new receipt starts with no payment, bill or balance figures; a changed one keeps
             // the figures it already has.
-            bool isNew = modMT0302.genmMode == modMT0302.処理Mode.新規;
-            if (isNew)
+            if (modMT0302.genmMode == modMT0302.処理Mode.新規)
             {
                 modMT0302.gudtGoukei.decSKEI = default(decimal);
                 modMT0302.gudtGoukei.lngTEGATA = 0L;
@@ -251,7 +232,7 @@ namespace MT0302
                 modMT0302.gudtGoukei.decTESURYO = default(decimal);
                 modMT0302.gudtGoukei.lngZAN = 0L;
             }
-            modMT0302.gudtGoukei.strMEMO = this.txtBiko.Text.TrimEnd(new char[0]);
+            modMT0302.gudtGoukei.strMEMO = this.txtBiko.Text.TrimEnd();
             ClsSITZ objSITZ = modMT0302.gobjSITZ;
             objSITZ.mudtKey.intS_DATE = modMyTool.fncCheck_CInt(this.txtSDate.Text);
             objSITZ.mudtKey.intTENPO = modMyTool.fncCheck_CInt(this.txtTenpo.Text);
@@ -269,8 +250,7 @@ namespace MT0302
                     index = row + 1;
                     // Only lines of kind 1 qualify: not deleted, with a nonzero quantity, and with
                     // no error flag.
-                    bool isTarget = (((modMT0302.gudtMeisai[index].intMKUBN == 1) & (modMT0302.gudtMeisai[index].intchkDelete == 0)) && modMT0302.gudtMeisai[index].decKOSU != 0m) && modMT0302.gudtMeisai[index].intERR == 0;
-                    if (isTarget)
+                    if (((modMT0302.gudtMeisai[index].intMKUBN == 1) & (modMT0302.gudtMeisai[index].intchkDelete == 0)) && modMT0302.gudtMeisai[index].decKOSU != 0m && modMT0302.gudtMeisai[index].intERR == 0)
                     {
                         // Each qualifying line is passed to fncAdd仕入バラ, which may append records
                         // to mudtMB; a negative result stops the loop at once, leaving the
@@ -285,25 +265,22 @@ namespace MT0302
                     // Runs for every grid row, whether or not it was booked above, so deleted and
                     // zero-quantity lines still get their received quantity and slip number
                     // written back to the order; skipped when the unreceived action is set.
-                    bool updateHacy = !this.mblnAction未入荷;
-                    if (updateHacy)
+                    if (!this.mblnAction未入荷)
                     {
                         ClsHACY objHACY = modMT0302.gobjHACY;
-                        int intindex = index;
-                        objHACY.mudtM[intindex].lngTANTO = Conversions.ToLong(this.txtTanto.Text);
-                        objHACY.mudtM[intindex].intSIDATE = modMyTool.fncCheck_CInt(this.txtDDate.Text);
-                        objHACY.mudtM[intindex].decSIKOSU = modMT0302.gudtMeisai[index].decKOSU;
-                        objHACY.mudtM[intindex].intSIDENP = Conversions.ToInteger(this.txtDenp.Text);
-                        objHACY.mudtM[intindex].intchkDelete = modMT0302.gudtMeisai[index].intchkDelete;
+                        objHACY.mudtM[index].lngTANTO = Conversions.ToLong(this.txtTanto.Text);
+                        objHACY.mudtM[index].intSIDATE = modMyTool.fncCheck_CInt(this.txtDDate.Text);
+                        objHACY.mudtM[index].decSIKOSU = modMT0302.gudtMeisai[index].decKOSU;
+                        objHACY.mudtM[index].intSIDENP = Conversions.ToInteger(this.txtDenp.Text);
+                        objHACY.mudtM[index].intchkDelete = modMT0302.gudtMeisai[index].intchkDelete;
                     }
                     row += 1;
                 }
                 // gudtMeisai is 1-based, while the grid's row r maps to gudtMeisai[r + 1]; slot 0
                 // of mudtMB is left empty by copying the collected records in from index 1.
-                modMT0302.gobjSITZ.mudtM = new ClsSITZ.Data_M[unchecked(modMT0302.gudtMeisai.Length) + 1];
-                modMT0302.gobjSITZ.mudtMB = new ClsSITZ.Data_M[checked(mudtMB.Count + 1)];
-                // The array allocated just above is replaced by a reference to gudtMeisai itself,
-                // so later edits to the screen's lines are visible through gobjSITZ.mudtM.
+                modMT0302.gobjSITZ.mudtMB = new ClsSITZ.Data_M[mudtMB.Count + 1];
+                // gobjSITZ.mudtM is gudtMeisai itself, not a copy, so later edits to the screen's
+                // lines are visible through it.
                 modMT0302.gobjSITZ.mudtM = modMT0302.gudtMeisai;
                 mudtMB.CopyTo(modMT0302.gobjSITZ.mudtMB, 1);
                 return result;
@@ -328,11 +305,9 @@ namespace MT0302
                 objHACY.mudtKey.intSIIRE = Conversions.ToInteger(Interaction.IIf(intS_DATE == 0, 0, siire));
                 objHACY.mudtKey.intDENP = modMyTool.fncCheck_CInt(this.txtH_Denp.Text);
                 result = modMT0302.gobjHACY.FncHACYU_DATA_Get(0);
-                bool found = result;
-                if (found)
+                if (result)
                 {
-                    bool noLines = modMT0302.gobjHACY.mintM_Raed_Max == 0;
-                    if (noLines)
+                    if (modMT0302.gobjHACY.mintM_Raed_Max == 0)
                     {
                         Message = "この発注伝票はありません。\r\n    処理を中止します";
                         Interaction.MsgBox(Message, MsgBoxStyle.Exclamation, "確認");
@@ -340,8 +315,7 @@ namespace MT0302
                     }
                     // The slip number is rejected as ambiguous only for a lookup by number, when
                     // fncCheck同一発注日 reports differing order dates.
-                    bool isDuplicate = intS_DATE == 0 && !this.fncCheck同一発注日(modMT0302.gobjHACY);
-                    if (isDuplicate)
+                    if (intS_DATE == 0 && !this.fncCheck同一発注日(modMT0302.gobjHACY))
                     {
                         Message = "この発注伝票番号は複数あります。\r\n    検索で選択して下さい。";
                         Interaction.MsgBox(Message, MsgBoxStyle.Exclamation, "確認");
@@ -351,15 +325,13 @@ namespace MT0302
                 // The result is 0 when nothing has been received, -1 when only some lines have
                 // been received, and otherwise the receipt slip number they share.
                 sidenp = this.fncGetSIDENP(modMT0302.gobjHACY.mudtM, modMT0302.gobjHACY.mintM_Raed_Max);
-                bool notReceived = 0 == sidenp;
-                if (notReceived)
+                if (sidenp == 0)
                 {
                     modMT0302.genmMode = modMT0302.処理Mode.新規;
                 }
                 else
                 {
-                    bool partlyReceived = (-1) == sidenp;
-                    if (partlyReceived)
+                    if (sidenp == -1)
                     {
                         Message = "この発注伝票は、既に仕入処理されているものがあります。\r\n                " + "処理を中止します";
                         Interaction.MsgBox(Message, MsgBoxStyle.Exclamation, "確認");
@@ -379,8 +351,7 @@ namespace MT0302
                     objSITZ.mudtKey.intDENP = sidenp;
                     // The receipt is loaded only after its sequence is confirmed; any failure ends
                     // in the not-found message.
-                    bool hasSeq = 0 < modMT0302.gobjSITZ.FncSITZ_Check_SEQ_SDATE();
-                    if (hasSeq)
+                    if (0 < modMT0302.gobjSITZ.FncSITZ_Check_SEQ_SDATE())
                     {
                         result = modMT0302.gobjSITZ.FncSITZ_SEQ_Get_SDATE();
                         if (result)
@@ -409,10 +380,9 @@ namespace MT0302
         private void sub表示_1伝票(modMT0302.処理Mode enmMode)
         {
             string str = "";
-            bool isNew = enmMode == modMT0302.処理Mode.新規;
             checked
             {
-                if (isNew)
+                if (enmMode == modMT0302.処理Mode.新規)
                 {
                     modMT0302.gintReadMax = modMT0302.gobjHACY.mintM_Raed_Max;
                     // Five spare slots are allowed past the lines that were read, plus index 0,
@@ -431,8 +401,7 @@ namespace MT0302
                     modMT0302.gobjSITZ.mudtM.CopyTo(modMT0302.gudtMeisai, 0);
                 }
                 modMT0302.sub表示MrsGrid(modMT0302.gobjHACY.mudtKey, modMT0302.gintReadMax, mrsMEISAI);
-                bool isValidKubun = 0 < modMT0302.gobjHACY.mudtKey.intKUBN & modMT0302.gobjHACY.mudtKey.intKUBN < 3;
-                if (isValidKubun)
+                if (0 < modMT0302.gobjHACY.mudtKey.intKUBN & modMT0302.gobjHACY.mudtKey.intKUBN < 3)
                 {
                     this.cboKUBUN.SelectedIndex = modMT0302.gobjHACY.mudtKey.intKUBN - 1;
                 }
@@ -443,17 +412,15 @@ namespace MT0302
                 this.chkItaku.Checked = (modMT0302.gudtMeisai[1].intITAK != 0);
                 this.chkTOKUBAI.Checked = (modMT0302.gudtMeisai[1].intTOKUBAI != 0);
                 this.txtSiire.Text = modMT0302.gobjHACY.mudtKey.intSIIRE.ToString();
-                bool noSiireInfo = !this.fncGetSiireInfo(modMT0302.gobjHACY.mudtKey.intSIIRE);
-                if (noSiireInfo)
+                if (!this.fncGetSiireInfo(modMT0302.gobjHACY.mudtKey.intSIIRE))
                 {
                     str = this.mXml画面定義.XmlSIIRE + "情報 なし";
                 }
-                bool isNewDisplay = enmMode == modMT0302.処理Mode.新規;
-                if (isNewDisplay)
+                if (enmMode == modMT0302.処理Mode.新規)
                 {
                     this.txtTenpo.Text = modMT0302.gobjHACY.mudtKey.intTENPO.ToString();
                     this.lblTenpoNM.Text = modMT0302MF_Get.fncGetNM_MyTable(modMT0302MF_Get.gdtbTENPO, modMT0302.gobjHACY.mudtKey.intTENPO);
-                    this.txtBiko.Text = modMT0302.gobjHACY.mudtM[1].strMEMO1.TrimEnd(new char[0]);
+                    this.txtBiko.Text = modMT0302.gobjHACY.mudtM[1].strMEMO1.TrimEnd();
                     // A new receipt is dated today, with the delivery date taken from the order's
                     // line 1 and the slip number from the order slip.
                     this.txtSDate.Text = Strings.Format(DateAndTime.Today, "yyyy/MM/dd");
@@ -474,8 +441,7 @@ namespace MT0302
                     this.fnc表示_合計項目(modMT0302.gobjSITZ.mudtT);
                     this.subTotal_Mrs(false);
                 }
-                bool isNewEnable = enmMode == modMT0302.処理Mode.新規;
-                if (isNewEnable)
+                if (enmMode == modMT0302.処理Mode.新規)
                 {
                     this.txtTenpo.Enabled = false;
                     this.cboTenpo.Enabled = false;
@@ -505,11 +471,9 @@ namespace MT0302
         
         private void subSetMeisaiFromHACY(int intReadMax)
         {
-            int firstRow = 1;
             checked
             {
-                int lastRow = modMT0302.gintReadMax;
-                for (int intReadCT = firstRow; intReadCT <= lastRow; intReadCT++)
+                for (int intReadCT = 1; intReadCT <= intReadMax; intReadCT++)
                 {
                     // Lines from the order get line kind 0, so fncMake仕入Data does not book them,
                     // since it books only kind 1.
@@ -533,8 +497,7 @@ namespace MT0302
                     modMT0302.gudtMeisai[intReadCT].decKOSU = modMT0302.gobjHACY.mudtM[intReadCT].decKOSU;
                     // Tax kind 1 uses the S prices as the effective prices, and every other kind
                     // uses the plain prices.
-                    bool isTaxIncluded = modMT0302.gudtMeisai[intReadCT].intTAXKUBN == 1;
-                    if (isTaxIncluded)
+                    if (modMT0302.gudtMeisai[intReadCT].intTAXKUBN == 1)
                     {
                         modMT0302.gudtMeisai[intReadCT].decDKINN = modMT0302.gobjHACY.mudtM[intReadCT].decDKINS;
                         modMT0302.gudtMeisai[intReadCT].decUKINN = modMT0302.gobjHACY.mudtM[intReadCT].decUKINS;
