@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
@@ -86,7 +85,7 @@ namespace MT0302
 
 			// The row index is read before the check because the checker can append a row and
 			// change MaxMRows.
-			intRtn = fncCheckSet_MrsValue(RuntimeHelpers.GetObjectValue(sender), blnYAJIRUSHI);
+			intRtn = fncCheckSet_MrsValue(sender, blnYAJIRUSHI);
 			if (intRtn == 0)
 			{
 				//明細を配列に格納
@@ -131,7 +130,7 @@ namespace MT0302
 
 				// Unlike LeaveCell, a result of 1 is treated as success here, and only -1 skips
 				// storing the row and recomputing totals.
-				if (fncCheckSet_MrsValue(RuntimeHelpers.GetObjectValue(sender), blnYAJIRUSHI) >= 0)
+				if (fncCheckSet_MrsValue(sender, blnYAJIRUSHI) >= 0)
 				{
 					//明細を配列に格納
 					subDisp_MeisaiArray(intMRow);
@@ -156,7 +155,6 @@ namespace MT0302
 		/// </summary>
 		private int fncCheckSet_MrsValue(object sender, bool bln矢印key)
 		{
-			int intRet = 0;
             var intMRow = mrsMEISAI.ActiveMRowIndex;
 
             string strMsg = "";
@@ -177,8 +175,8 @@ namespace MT0302
             // existing entries.
             if (modMT0302.gudtMeisai.Length <= checked(mrsMEISAI.MaxMRows + 1))
             {
-                modMT0302.gudtMeisai = (clsSITZ.ClsSITZ.Data_M[])Utils.CopyArray((Array)modMT0302.gudtMeisai, new clsSITZ.ClsSITZ.Data_M[checked(mrsMEISAI.MaxMRows + 5 + 1)]);
-                modMT0302.gudtIniValue = (modMT0302.MasterInfo[])Utils.CopyArray((Array)modMT0302.gudtIniValue, new modMT0302.MasterInfo[checked(mrsMEISAI.MaxMRows + 5 + 1)]);
+                modMT0302.gudtMeisai = (clsSITZ.ClsSITZ.Data_M[])Utils.CopyArray(modMT0302.gudtMeisai, new clsSITZ.ClsSITZ.Data_M[checked(mrsMEISAI.MaxMRows + 5 + 1)]);
+                modMT0302.gudtIniValue = (modMT0302.MasterInfo[])Utils.CopyArray(modMT0302.gudtIniValue, new modMT0302.MasterInfo[checked(mrsMEISAI.MaxMRows + 5 + 1)]);
             }
 
             switch (mrsMEISAI.ActiveCellKey)
@@ -370,7 +368,7 @@ namespace MT0302
                         break;
                     }
             }
-            return intRet;
+            return 0;
 		}
 
         /// <summary>

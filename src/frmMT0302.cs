@@ -5,7 +5,6 @@ using System.Drawing;
 using Microsoft.VisualBasic.CompilerServices;
 using System.Data;
 using System.Xml.Serialization;
-using System.Runtime.CompilerServices;
 using GrapeCity.Win.ElTabelle;
 using System.IO;
 using System.Text;
@@ -22,7 +21,6 @@ namespace MT0302
             // Ｆキーパネル
             //
             string F1_NAME = "終了";
-            cntFkeyPanel.cntFkeyPanel CntFP = this.CntFP;
 
             // When started as MT0301, F1 returns to the caller instead of ending the program, so
             // only its caption changes.
@@ -135,7 +133,6 @@ namespace MT0302
             // sub処理区分Fkey設定 according to the processing mode.
             for (int i = 1; i <= 24; i++)
                 blnFkeyUse[i] = CntFP.mcntFPintF_FUNC[i];
-            CntFP = null;
         }
 
         /// <summary>
@@ -163,8 +160,8 @@ namespace MT0302
             work_Mrs.Shortcuts.Add(System.Windows.Forms.Keys.Return, mKeyAction);
 
             // Ｆ４キー操作
-            int[] mint = { -1 };
-            work_Mrs.Shortcuts.Add((System.Windows.Forms.Keys)System.Windows.Forms.Keys.F4, mint);
+            int[] intKeyAction = { -1 };
+            work_Mrs.Shortcuts.Add(System.Windows.Forms.Keys.F4, intKeyAction);
 
             work_Mrs.KeepHighlighted = false;
             
@@ -176,10 +173,8 @@ namespace MT0302
             // 新規行追加不可
             work_Mrs.AllowUserToAddMRows = false;
              
-             int intWidth;
             // 位置X1
-            intWidth = work_Mrs.RowHeaders.GetColumnWidth(0);
-            this.mintPosX1_mrsJAN = intWidth;
+            this.mintPosX1_mrsJAN = work_Mrs.RowHeaders.GetColumnWidth(0);
             // 位置X2
             this.mintPosX2_mrsJAN = this.mintPosX1_mrsJAN + work_Mrs.ColumnHeaders[0, 0].Size.Width;
 
@@ -216,7 +211,7 @@ namespace MT0302
                 subXml_to_項目Data();
                 sub画面項目セット処理();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // The stream is closed on both paths. The success path closes it before the screen
                 // is set up; a missing file leaves none to close.
@@ -274,50 +269,47 @@ namespace MT0302
         /// </summary>
         private void sub各項目定義変換処理(string[] strData, int intI)
         {
-            int I = intI;
             // 名称
-            modMT0302.gudt項目Data0302[I].strName = strData[0];
+            modMT0302.gudt項目Data0302[intI].strName = strData[0];
             // Level
-            modMT0302.gudt項目Data0302[I].intLevel = Conversions.ToInteger(strData[1]);
+            modMT0302.gudt項目Data0302[intI].intLevel = Conversions.ToInteger(strData[1]);
             // 初期値  '0:空白 1:前回値 2:DB値
-            modMT0302.gudt項目Data0302[I].intInit = Conversions.ToInteger(strData[2]);
+            modMT0302.gudt項目Data0302[intI].intInit = Conversions.ToInteger(strData[2]);
             // Index  'TabIndex値
-            modMT0302.gudt項目Data0302[I].intIndex = Conversions.ToInteger(strData[3]);
+            modMT0302.gudt項目Data0302[intI].intIndex = Conversions.ToInteger(strData[3]);
             // TabStop 
-            modMT0302.gudt項目Data0302[I].intTabStop = Conversions.ToInteger(strData[4]);
+            modMT0302.gudt項目Data0302[intI].intTabStop = Conversions.ToInteger(strData[4]);
             // Focus  '次項目
-            modMT0302.gudt項目Data0302[I].intFocus = Conversions.ToInteger(strData[5]);
+            modMT0302.gudt項目Data0302[intI].intFocus = Conversions.ToInteger(strData[5]);
             // New得意先Set  'ソフト仕分け用
-            modMT0302.gudt項目Data0302[I].strNewSet = strData[6].Trim();
+            modMT0302.gudt項目Data0302[intI].strNewSet = strData[6].Trim();
             // Memo1 
-            modMT0302.gudt項目Data0302[I].strMemo1 = strData[7].Trim().TrimEnd();
+            modMT0302.gudt項目Data0302[intI].strMemo1 = strData[7].Trim();
             // Memo2 
-            modMT0302.gudt項目Data0302[I].strMemo2 = strData[8].TrimEnd();
+            modMT0302.gudt項目Data0302[intI].strMemo2 = strData[8].TrimEnd();
         }
 
         private void sub画面項目セット処理()
         {
-            frmMT0302 MyForm = this;
-            this.subSet画面項目属性(2, MyForm.lbl区分, MyForm.cboKUBUN, null);
-            this.subSet画面項目属性(3, null, MyForm.chkItaku, null);
-            this.subSet画面項目属性(4, null, MyForm.chkTOKUBAI, null);
-            this.subSet画面項目属性(5, null, MyForm.chkPrint, null);
-            this.subSet画面項目属性(6, MyForm.lblTenpoCD, MyForm.txtTenpo, MyForm.lblTenpoNM);
-            this.subSet画面項目属性(7, MyForm.lblSiireCD, MyForm.txtSiire, MyForm.lblSiireNM);
-            this.subSet画面項目属性(8, MyForm.lblTantoCD, MyForm.txtTanto, MyForm.lblTantoNM);
-            this.subSet画面項目属性(9, MyForm.lblBiko, MyForm.txtBiko, null);
-            this.subSet画面項目属性(10, MyForm.lblTyouaiCD, MyForm.txtTyouai, MyForm.lblTyouaiNM);
-            this.subSet画面項目属性(11, MyForm.lblSDate, MyForm.txtSDate, null);
-            this.subSet画面項目属性(12, MyForm.lblDDate, MyForm.txtDDate, null);
-            this.subSet画面項目属性(13, MyForm.lblDenp, MyForm.txtDenp, null);
+            this.subSet画面項目属性(2, this.lbl区分, this.cboKUBUN, null);
+            this.subSet画面項目属性(3, null, this.chkItaku, null);
+            this.subSet画面項目属性(4, null, this.chkTOKUBAI, null);
+            this.subSet画面項目属性(5, null, this.chkPrint, null);
+            this.subSet画面項目属性(6, this.lblTenpoCD, this.txtTenpo, this.lblTenpoNM);
+            this.subSet画面項目属性(7, this.lblSiireCD, this.txtSiire, this.lblSiireNM);
+            this.subSet画面項目属性(8, this.lblTantoCD, this.txtTanto, this.lblTantoNM);
+            this.subSet画面項目属性(9, this.lblBiko, this.txtBiko, null);
+            this.subSet画面項目属性(10, this.lblTyouaiCD, this.txtTyouai, this.lblTyouaiNM);
+            this.subSet画面項目属性(11, this.lblSDate, this.txtSDate, null);
+            this.subSet画面項目属性(12, this.lblDDate, this.txtDDate, null);
+            this.subSet画面項目属性(13, this.lblDenp, this.txtDenp, null);
 
             // The billing partner combo box has no definition slot of its own. It follows the
             // Level of slot 10.
             if (modMT0302.gudt項目Data0302[10].intLevel == 0)
-                MyForm.cboTyouai.Visible = false;
+                this.cboTyouai.Visible = false;
             else
-                MyForm.cboTyouai.Visible = true;
-            MyForm = null;
+                this.cboTyouai.Visible = true;
         }
 
         /// <summary>
@@ -332,18 +324,17 @@ namespace MT0302
             NnsTxt.Visible = false;
             if (lblコメント != null)
                 lblコメント.Visible = false;
-            int I = intI;
-            if ((modMT0302.gudt項目Data0302[I].intLevel > 0))
+            if ((modMT0302.gudt項目Data0302[intI].intLevel > 0))
             {
                 if (lbl項目名 != null)
                     lbl項目名.Visible = true;
                 NnsTxt.Visible = true;
 
                 if (lbl項目名 != null)
-                    lbl項目名.Text = Strings.Trim(modMT0302.gudt項目Data0302[I].strName);
-                NnsTxt.TabIndex = modMT0302.gudt項目Data0302[I].intIndex;
+                    lbl項目名.Text = Strings.Trim(modMT0302.gudt項目Data0302[intI].strName);
+                NnsTxt.TabIndex = modMT0302.gudt項目Data0302[intI].intIndex;
                 // Tab移動対象指示
-                NnsTxt.TabStop = (modMT0302.gudt項目Data0302[I].intTabStop != 0);
+                NnsTxt.TabStop = (modMT0302.gudt項目Data0302[intI].intTabStop != 0);
                 if (lblコメント != null)
                     lblコメント.Visible = true;
 
@@ -502,7 +493,7 @@ namespace MT0302
                 if (0 < modMT0302.gintTAXKUBN & this.lblSOUGAKU.Text == "")
                     this.txtTAX.Enabled = true;
                 else
-                    this.txtTAX.Enabled = false; ;
+                    this.txtTAX.Enabled = false;
 
 
                 switch (modMT0302.genmMode)
@@ -510,17 +501,15 @@ namespace MT0302
                     case modMT0302.処理Mode.新規:
                         // 編集時 行挿入
                         this.sub処理区分Fkey設定(modMT0302.genmMode);
-                        frmMT0302 MyForm = this;
                         // 処理区分不可
-                        MyForm.cboKUBUN.Enabled = false;
+                        this.cboKUBUN.Enabled = false;
                         // 店不可
-                        MyForm.txtTenpo.Enabled = false;
-                        MyForm.cboTenpo.Enabled = false;
+                        this.txtTenpo.Enabled = false;
+                        this.cboTenpo.Enabled = false;
                         // 仕入先不可
-                        MyForm.txtSiire.Enabled = false;
-                        MyForm.cboSiire.Enabled = false;
-                        MyForm.chkItaku.Enabled = false;
-                        MyForm = null;
+                        this.txtSiire.Enabled = false;
+                        this.cboSiire.Enabled = false;
+                        this.chkItaku.Enabled = false;
 
                         // CurrentRowInsert needs an existing row. An empty grid is first given one
                         // row, marked "*" as the entry row.
@@ -618,8 +607,6 @@ namespace MT0302
         private bool fncGetSiireInfo(int intSiire)
         {
             bool blnFlag = false;
-            string strKAISYA = "";
-            string strCD = "";
             modMT0302.gobjSiire.mudtSIIRE = new clsSIIRE.mclsSIIRE.Data[1];
             modMT0302.gobjSiire.mudtSIIRE[0].mintKAISYA = modMT0302.gintIni会社;
             modMT0302.gobjSiire.mudtSIIRE[0].mintCD = intSiire;
@@ -650,7 +637,7 @@ namespace MT0302
             if (0 < modMT0302.gintTAXKUBN & this.lblSOUGAKU.Text == "")
                 this.txtTAX.Enabled = true;
             else
-                this.txtTAX.Enabled = false; ;
+                this.txtTAX.Enabled = false;
 
             lblSiireNM.Refresh();
             this.lblSOUGAKU.Refresh();
@@ -684,13 +671,13 @@ namespace MT0302
                 // コントロールのテキストが""の場合は不可
                 if (NnsTextBox1.Text == "")
                 {
-                    NnsTextBox1.Focus(); ;
+                    NnsTextBox1.Focus();
                     mblnERR_On = true;
                 }
                 else
                 {
                     objWork = NnsTextBox1.Text;
-                    strWork = modMT0302MF_Get.fncGetNM_MyTable(dtb, RuntimeHelpers.GetObjectValue(objWork));
+                    strWork = modMT0302MF_Get.fncGetNM_MyTable(dtb, objWork);
                     if (strWork != "未登録")
                     {
                         NnsTextBox1.Text = objWork.ToString();
