@@ -32,7 +32,7 @@ namespace clsHACY
         public Key mudtKey;
         public Data_M[] mudtM = new Data_M[1];
         public int mintKaisya;
-        public int mintM_Raed_Max;
+        public int mintM_Read_Max;
         private clsCommDB.mclsCommDB mobjDB;
 
         public ClsHACY(clsCommDB.mclsCommDB objDB, int intKaisya) { mobjDB = objDB; mintKaisya = intKaisya; }
@@ -46,9 +46,9 @@ namespace clsHACY
             DataTable dtb = mobjDB.pfcGetTable("SELECT * FROM hacy_m WHERE kaisya = @p0 AND tenpo = @p1 AND kubn = @p2 AND denp = @p3 " +
                 "AND (@p4 = 0 OR s_date = @p4) AND (@p5 = 0 OR siire = @p5) ORDER BY s_date, siire, gyo",
                 mintKaisya, mudtKey.intTENPO, mudtKey.intKUBN, mudtKey.intDENP, mudtKey.intS_DATE, mudtKey.intSIIRE);
-            mintM_Raed_Max = dtb.Rows.Count;
-            mudtM = new Data_M[mintM_Raed_Max + 1];
-            for (int i = 1; i <= mintM_Raed_Max; i++)
+            mintM_Read_Max = dtb.Rows.Count;
+            mudtM = new Data_M[mintM_Read_Max + 1];
+            for (int i = 1; i <= mintM_Read_Max; i++)
             {
                 DataRow r = dtb.Rows[i - 1];
                 mudtM[i] = new Data_M
@@ -61,7 +61,7 @@ namespace clsHACY
                     decSIKOSU = (decimal)r["sikosu"], intSIDENP = (int)r["sidenp"], intchkDelete = (int)r["chk_delete"]
                 };
             }
-            if (0 < mintM_Raed_Max)
+            if (0 < mintM_Read_Max)
             {
                 mudtKey.intS_DATE = mudtM[1].intS_DATE;
                 mudtKey.intSIIRE = mudtM[1].intSIIRE;
@@ -72,7 +72,7 @@ namespace clsHACY
         /// <summary>Writes the received date, quantity, slip number, staff and delete flag of mudtM back to the order lines.</summary>
         public void FncHACYU_SIIRE_Upd()
         {
-            for (int i = 1; i <= mintM_Raed_Max; i++)
+            for (int i = 1; i <= mintM_Read_Max; i++)
             {
                 Data_M m = mudtM[i];
                 mobjDB.pfcExecute("UPDATE hacy_m SET sidate = @p0, sikosu = @p1, sidenp = @p2, tanto = @p3, chk_delete = @p4 " +

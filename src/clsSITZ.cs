@@ -48,7 +48,7 @@ namespace clsSITZ
         public Data_M[] mudtM = new Data_M[1];
         public Data_M[] mudtMB = new Data_M[1];
         public int mintKaisya;
-        public int mintM_Raed_Max;
+        public int mintM_Read_Max;
         private clsCommDB.mclsCommDB mobjDB;
 
         private const string C_KEY = "kaisya = @p0 AND tenpo = @p1 AND kubn = @p2 AND siire = @p3 AND ddate = @p4 AND denp = @p5";
@@ -97,7 +97,7 @@ namespace clsSITZ
             };
             mudtM = fncLines(0);
             mudtMB = fncLines(1);
-            mintM_Raed_Max = mudtM.Length - 1;
+            mintM_Read_Max = mudtM.Length - 1;
             return true;
         }
 

@@ -282,7 +282,7 @@ namespace MT0302
         /// <summary>True when all lines of the order come from one order date.</summary>
         private bool fncCheck同一発注日(ClsHACY objHACY)
         {
-            for (int i = 2; i <= objHACY.mintM_Raed_Max; i++)
+            for (int i = 2; i <= objHACY.mintM_Read_Max; i++)
                 if (objHACY.mudtM[i].intS_DATE != objHACY.mudtM[1].intS_DATE)
                     return false;
             return true;

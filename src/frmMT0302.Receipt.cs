@@ -307,7 +307,7 @@ namespace MT0302
                 result = modMT0302.gobjHACY.FncHACYU_DATA_Get(0);
                 if (result)
                 {
-                    if (modMT0302.gobjHACY.mintM_Raed_Max == 0)
+                    if (modMT0302.gobjHACY.mintM_Read_Max == 0)
                     {
                         Message = "この発注伝票はありません。\r\n    処理を中止します";
                         Interaction.MsgBox(Message, MsgBoxStyle.Exclamation, "確認");
@@ -324,7 +324,7 @@ namespace MT0302
                 }
                 // The result is 0 when nothing has been received, -1 when only some lines have
                 // been received, and otherwise the receipt slip number they share.
-                sidenp = this.fncGetSIDENP(modMT0302.gobjHACY.mudtM, modMT0302.gobjHACY.mintM_Raed_Max);
+                sidenp = this.fncGetSIDENP(modMT0302.gobjHACY.mudtM, modMT0302.gobjHACY.mintM_Read_Max);
                 if (sidenp == 0)
                 {
                     modMT0302.genmMode = modMT0302.処理Mode.新規;
@@ -384,7 +384,7 @@ namespace MT0302
             {
                 if (enmMode == modMT0302.処理Mode.新規)
                 {
-                    modMT0302.gintReadMax = modMT0302.gobjHACY.mintM_Raed_Max;
+                    modMT0302.gintReadMax = modMT0302.gobjHACY.mintM_Read_Max;
                     // Five spare slots are allowed past the lines that were read, plus index 0,
                     // because the arrays are 1-based.
                     modMT0302.gudtMeisai = new ClsSITZ.Data_M[modMT0302.gintReadMax + 5 + 1];
@@ -393,7 +393,7 @@ namespace MT0302
                 }
                 else
                 {
-                    modMT0302.gintReadMax = modMT0302.gobjSITZ.mintM_Raed_Max;
+                    modMT0302.gintReadMax = modMT0302.gobjSITZ.mintM_Read_Max;
                     modMT0302.gudtMeisai = new ClsSITZ.Data_M[modMT0302.gintReadMax + 5 + 1];
                     modMT0302.gudtIniValue = new modMT0302.MasterInfo[modMT0302.gintReadMax + 5 + 1];
                     // The receipt lines are copied starting at index 0, so the loaded array's own
