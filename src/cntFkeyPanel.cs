@@ -36,71 +36,71 @@ namespace cntFkeyPanel
 
         public void mcntFP_Init()
         {
-            for (int mintI = 0; mintI <= 24; mintI++)
+            for (int intI = 0; intI <= 24; intI++)
             {
-                mcntFPintF_FUNC[mintI] = false;
-                mcntFPstrL_NAME[mintI] = "";
-                mcntFPstrB_NAME[mintI] = "";
-                mcntFPcolBColor[mintI] = SystemColors.Control;
-                mcntFPcolFColor[mintI] = Color.Black;
+                mcntFPintF_FUNC[intI] = false;
+                mcntFPstrL_NAME[intI] = "";
+                mcntFPstrB_NAME[intI] = "";
+                mcntFPcolBColor[intI] = SystemColors.Control;
+                mcntFPcolFColor[intI] = Color.Black;
             }
             Invalidate();
         }
 
-        private Rectangle mfncRect(int mintPos)
+        private Rectangle fncRect(int intPos)
         {
-            int mintL = Width * mintPos / 12;
-            return new Rectangle(mintL, 0, Width * (mintPos + 1) / 12 - mintL - 1, Height - 1);
+            int intL = Width * intPos / 12;
+            return new Rectangle(intL, 0, Width * (intPos + 1) / 12 - intL - 1, Height - 1);
         }
 
         protected override void OnPaint(PaintEventArgs e)
         {
             Graphics g = e.Graphics;
             g.Clear(BackColor);
-            int mintBase = mblnShiftValue ? 12 : 0;
-            using (Font mfntSmall = new Font(Font.FontFamily, Font.Size * 0.8f))
+            int intBase = mblnShiftValue ? 12 : 0;
+            using (Font fntSmall = new Font(Font.FontFamily, Font.Size * 0.8f))
             {
-                for (int mintPos = 0; mintPos < 12; mintPos++)
+                for (int intPos = 0; intPos < 12; intPos++)
                 {
-                    int mintKey = mintBase + mintPos + 1;
-                    bool mblnOn = mcntFPintF_FUNC[mintKey];
-                    Rectangle mrect = mfncRect(mintPos);
-                    Color mcolB = mblnOn ? mcntFPcolBColor[mintKey] : SystemColors.Control;
-                    Color mcolF = mblnOn ? mcntFPcolFColor[mintKey] : SystemColors.GrayText;
-                    using (SolidBrush mbrs = new SolidBrush(mcolB)) g.FillRectangle(mbrs, mrect);
-                    ControlPaint.DrawBorder3D(g, mrect, Border3DStyle.Raised);
-                    int mintH = mrect.Height / 3;
-                    Rectangle mrectL = new Rectangle(mrect.X + 2, mrect.Y + 2, mrect.Width - 4, mintH);
-                    Rectangle mrectB = new Rectangle(mrect.X + 2, mrectL.Bottom, mrect.Width - 4, mrect.Bottom - 2 - mrectL.Bottom);
-                    TextFormatFlags mflg = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter
+                    int intKey = intBase + intPos + 1;
+                    bool blnOn = mcntFPintF_FUNC[intKey];
+                    Rectangle rect = fncRect(intPos);
+                    Color colB = blnOn ? mcntFPcolBColor[intKey] : SystemColors.Control;
+                    Color colF = blnOn ? mcntFPcolFColor[intKey] : SystemColors.GrayText;
+                    using (SolidBrush brs = new SolidBrush(colB)) g.FillRectangle(brs, rect);
+                    ControlPaint.DrawBorder3D(g, rect, Border3DStyle.Raised);
+                    int intH = rect.Height / 3;
+                    Rectangle rectL = new Rectangle(rect.X + 2, rect.Y + 2, rect.Width - 4, intH);
+                    Rectangle rectB = new Rectangle(rect.X + 2, rectL.Bottom, rect.Width - 4, rect.Bottom - 2 - rectL.Bottom);
+                    TextFormatFlags flg = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter
                         | TextFormatFlags.WordBreak | TextFormatFlags.NoPrefix;
-                    TextRenderer.DrawText(g, mcntFPstrL_NAME[mintKey] ?? "", mfntSmall, mrectL,
-                        mblnOn ? ForeColor : SystemColors.GrayText, mflg);
-                    TextRenderer.DrawText(g, mcntFPstrB_NAME[mintKey] ?? "", Font, mrectB, mcolF, mflg);
+                    TextRenderer.DrawText(g, mcntFPstrL_NAME[intKey] ?? "", fntSmall, rectL,
+                        blnOn ? ForeColor : SystemColors.GrayText, flg);
+                    TextRenderer.DrawText(g, mcntFPstrB_NAME[intKey] ?? "", Font, rectB, colF, flg);
                 }
             }
         }
 
-        private int mfncKey(int mintX)
+        private int fncKey(int intX)
         {
             if (Width <= 0) return 0;
-            return (mblnShiftValue ? 12 : 0) + Math.Min(11, Math.Max(0, mintX * 12 / Width)) + 1;
+            return (mblnShiftValue ? 12 : 0) + Math.Min(11, Math.Max(0, intX * 12 / Width)) + 1;
         }
 
         // Fire on button-up over the same key as the button-down, so fast repeated clicks all count.
         protected override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
-            mintDownKey = e.Button == MouseButtons.Left ? mfncKey(e.X) : 0;
+            mintDownKey = e.Button == MouseButtons.Left ? fncKey(e.X) : 0;
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
-            int mintKey = mintDownKey;
+            int intKey = mintDownKey;
             mintDownKey = 0;
-            if (e.Button != MouseButtons.Left || mintKey == 0 || !ClientRectangle.Contains(e.Location) || mfncKey(e.X) != mintKey) return;
-            if (mcntFPintF_FUNC[mintKey] && mcntFP_Click != null) mcntFP_Click(this, mintKey);
+            if (e.Button != MouseButtons.Left || intKey == 0 || !ClientRectangle.Contains(e.Location) || fncKey(e.X) != intKey) return;
+            if (mcntFPintF_FUNC[intKey] && mcntFP_Click != null) mcntFP_Click(this, intKey);
         }
     }
 }
