@@ -5,11 +5,11 @@ using Xunit;
 
 namespace MT0302.Tests
 {
-    /// <summary>Line entry: items, departments, quantities, prices, totals and the pickers (J10-J13).</summary>
+    /// <summary>Line entry: items, departments, quantities, prices, totals and the pickers.</summary>
     public class LineTests
     {
         [Fact]
-        public void J10_ItemLineAndNewRow()
+        public void ItemLineAndNewRow()
         {
             var frm = Grid.NewSlip();
             Assert.Empty(Grid.Type(frm, "4900000000016"));
@@ -81,7 +81,7 @@ namespace MT0302.Tests
         }
 
         [Fact]
-        public void J11_DepartmentLine()
+        public void DepartmentLine()
         {
             var frm = Grid.NewSlip();
             Grid.Type(frm, "0");
@@ -96,7 +96,7 @@ namespace MT0302.Tests
         }
 
         [Fact]
-        public void J12_QuantityAndPricesRecomputeLineAndTotals()
+        public void QuantityAndPricesRecomputeLineAndTotals()
         {
             var frm = Grid.NewSlip();
             Grid.Type(frm, "4900000000016");
@@ -152,7 +152,7 @@ namespace MT0302.Tests
         }
 
         [Fact]
-        public void J13_DoubleClickOpensPickers()
+        public void DoubleClickOpensPickers()
         {
             var frm = Grid.NewSlip();
             var mrs = frm.mrsMEISAI;

@@ -6,13 +6,13 @@ using Xunit;
 
 namespace MT0302.Tests
 {
-    /// <summary>Saving (F12) and receiving against an order in MT0301 (J14-J16), and a broken settings file (J2).</summary>
+    /// <summary>Saving (F12), receiving against an order in MT0301, and a broken settings file.</summary>
     public class SaveTests
     {
         static object Val(string sql) => Ui.Sql(sql).Rows.Count == 0 ? null : Ui.Sql(sql).Rows[0][0];
 
         [Fact]
-        public void J14_NewSlipSavedReadsBackEqual_WithLooseItemLine()
+        public void NewSlipSavedReadsBackEqual_WithLooseItemLine()
         {
             var frm = Grid.NewSlip();
             Grid.Type(frm, "4900000000016");
@@ -63,7 +63,7 @@ namespace MT0302.Tests
         }
 
         [Fact]
-        public void J14_ChangeAndDelete()
+        public void ChangeAndDelete()
         {
             var frm = Ui.Start();
             Ui.Key(frm, Keys.F7);
@@ -90,7 +90,7 @@ namespace MT0302.Tests
         }
 
         [Fact]
-        public void J15_OrderLoadsWithTotals()
+        public void OrderLoadsWithTotals()
         {
             var frm = Ui.Start("MT0301");
             Assert.Empty(Order(frm, "5001"));
@@ -120,7 +120,7 @@ namespace MT0302.Tests
         }
 
         [Fact]
-        public void J16_CorrectedQuantityBooksReceiptIntoOrder()
+        public void CorrectedQuantityBooksReceiptIntoOrder()
         {
             var frm = Ui.Start("MT0301");
             Order(frm, "5001");
@@ -148,19 +148,19 @@ namespace MT0302.Tests
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void J2_BrokenOrMissingSettingsFileEndsWithMessage(bool missing)
+        public void BrokenOrMissingSettingsFileEndsWithMessage(bool missing)
         {
             string src = System.AppDomain.CurrentDomain.BaseDirectory;
-            string dir = Path.Combine(Path.GetTempPath(), "mt0302-j2");
+            string dir = Path.Combine(Path.GetTempPath(), "mt0302-settings");
             Directory.CreateDirectory(dir);
             foreach (string f in Directory.GetFiles(src)) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)), true);
             File.WriteAllText(Path.Combine(dir, "MT0302.xml"), File.ReadAllText(Path.Combine(src, "MT0302.xml")).Replace("店舗,1,0,5,1,0,,,", "店舗,x"));
             if (missing) File.Delete(Path.Combine(dir, "MT0302.xml"));
             // on a display of its own, where the message box is the only window; it must wait for Enter, then end
-            File.WriteAllText(Path.Combine(dir, "j2.sh"), "mono \"$1\" & p=$!\nfor i in $(seq 100); do sleep 0.2; " +
+            File.WriteAllText(Path.Combine(dir, "run.sh"), "mono \"$1\" & p=$!\nfor i in $(seq 100); do sleep 0.2; " +
                 "w=$(xdotool search --onlyvisible --name . | head -1); [ -n \"$w\" ] && break; done\n" +
                 "[ -n \"$w\" ] || exit 3\nsleep 1; kill -0 $p || exit 4\nxdotool key --window $w Return\nwait $p; exit 0\n");
-            var p = Process.Start(new ProcessStartInfo("xvfb-run", "-a sh " + Path.Combine(dir, "j2.sh") + " " + Path.Combine(dir, "MT0302.exe")) { UseShellExecute = false });
+            var p = Process.Start(new ProcessStartInfo("xvfb-run", "-a sh " + Path.Combine(dir, "run.sh") + " " + Path.Combine(dir, "MT0302.exe")) { UseShellExecute = false });
             Assert.True(p.WaitForExit(60000));
             Assert.Equal(0, p.ExitCode);
         }

@@ -5,11 +5,11 @@ using Xunit;
 
 namespace MT0302.Tests
 {
-    /// <summary>Start, settings, header entry, modes and function keys (J1-J9, J17).</summary>
+    /// <summary>Start, settings, header entry, modes and function keys.</summary>
     public class ScreenTests
     {
         [Fact]
-        public void J1_StartFollowsSettingsFile()
+        public void StartFollowsSettingsFile()
         {
             var frm = Ui.Start();
             Assert.False(frm.chkPrint.Visible);          // Level 0
@@ -25,7 +25,7 @@ namespace MT0302.Tests
         }
 
         [Fact]
-        public void J3_StartAsMT0301()
+        public void StartAsMT0301()
         {
             var frm = Ui.Start("MT0301");
             Assert.Equal("戻る", frm.CntFP.mcntFPstrB_NAME[1]);
@@ -34,7 +34,7 @@ namespace MT0302.Tests
         }
 
         [Fact]
-        public void J4_EnterMovesToNextField()
+        public void EnterMovesToNextField()
         {
             var frm = Ui.Start();
             Ui.Enter(frm.txtTenpo, "1");
@@ -42,7 +42,7 @@ namespace MT0302.Tests
         }
 
         [Fact]
-        public void J5_CodesShowNames()
+        public void CodesShowNames()
         {
             var frm = Ui.Start();
             Ui.Enter(frm.txtTenpo, "1");
@@ -74,7 +74,7 @@ namespace MT0302.Tests
         }
 
         [Fact]
-        public void J6_LockDateRefused_DayAfterAccepted()
+        public void LockDateRefused_DayAfterAccepted()
         {
             var frm = Ui.Start();
             var msgs = Ui.Boxes(() => Ui.Enter(frm.txtDDate, "2026/11/30"));
@@ -85,7 +85,7 @@ namespace MT0302.Tests
         }
 
         [Fact]
-        public void J7_SlipTypeSetsCaptionsAndEditablePrices()
+        public void SlipTypeSetsCaptionsAndEditablePrices()
         {
             var frm = Ui.Start();
             var tmp = frm.mrsMEISAI.Template;
@@ -101,7 +101,7 @@ namespace MT0302.Tests
         }
 
         [Fact]
-        public void J8_NewSlipNumberOpensTheLines()
+        public void NewSlipNumberOpensTheLines()
         {
             var frm = Ui.Start();
             Assert.Empty(Ui.Header(frm, "1", "10", "1", "2026/12/14", ""));
@@ -127,7 +127,7 @@ namespace MT0302.Tests
         }
 
         [Fact]
-        public void J9_F7F8LoadExistingSlip()
+        public void F7F8LoadExistingSlip()
         {
             var frm = Ui.Start();
             Ui.Key(frm, Keys.F7);
@@ -160,7 +160,7 @@ namespace MT0302.Tests
         }
 
         [Fact]
-        public void J17_F1Closes_F6ChoosesNew()
+        public void F1Closes_F6ChoosesNew()
         {
             var frm = Ui.Start();
             Ui.Key(frm, Keys.F8);
