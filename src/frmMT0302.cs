@@ -316,25 +316,25 @@ namespace MT0302
         /// Every control is hidden first, so an item with Level 0 or below stays hidden. Only a
         /// positive Level shows it and applies its TabIndex and TabStop from the definition.
         /// </summary>
-        private void subSet画面項目属性(int intI, Label lbl項目名, Control NnsTxt, Label lblコメント = null)
+        private void subSet画面項目属性(int intI, Label lbl項目名, Control ctl項目, Label lblコメント = null)
         {
             // マスタから画面項目データセット
             if (lbl項目名 != null)
                 lbl項目名.Visible = false;
-            NnsTxt.Visible = false;
+            ctl項目.Visible = false;
             if (lblコメント != null)
                 lblコメント.Visible = false;
             if ((modMT0302.gudt項目Data0302[intI].intLevel > 0))
             {
                 if (lbl項目名 != null)
                     lbl項目名.Visible = true;
-                NnsTxt.Visible = true;
+                ctl項目.Visible = true;
 
                 if (lbl項目名 != null)
                     lbl項目名.Text = Strings.Trim(modMT0302.gudt項目Data0302[intI].strName);
-                NnsTxt.TabIndex = modMT0302.gudt項目Data0302[intI].intIndex;
+                ctl項目.TabIndex = modMT0302.gudt項目Data0302[intI].intIndex;
                 // Tab移動対象指示
-                NnsTxt.TabStop = (modMT0302.gudt項目Data0302[intI].intTabStop != 0);
+                ctl項目.TabStop = (modMT0302.gudt項目Data0302[intI].intTabStop != 0);
                 if (lblコメント != null)
                     lblコメント.Visible = true;
 
